@@ -1,0 +1,62 @@
+using System;
+using System.Text;
+using System.Globalization;
+
+
+namespace GARDANIX
+{
+    /// <summary>
+    /// Helper methods for converting MAPI binary data.
+    /// </summary>
+    public class MAPITools
+    {
+        /// <summary>
+        /// Convert a string representation of a hexadecimal value into a byte array
+        /// </summary>
+        /// <param name="data">the hexadecimal value to convert</param>
+        /// <returns>a byte array reprenseting a byte stream. Null if data cannot be converted.</returns>
+        public static byte[] ConvertHex(string data)
+        {
+            // Parses two characters per byte; with an odd length the last Substring overruns and
+            // throws. Non-hex characters make byte.Parse throw; neither case returns null.
+            if(null != data && data.Length > 0)
+            {
+                // Loads the MAPI module on first use, even though the conversion itself makes no
+                // MAPI call.
+                if(MapiGlobals.MapiModule == null) MapiGlobals.LoadMapiModule();
+                int i = 0;
+                // For example, "0AFF" has length 4, giving 2 bytes {0x0A, 0xFF}.
+                byte[] oData = new byte[data.Length/2];
+                for(i = 0; i < data.Length; i += 2)
+                {
+                    oData[i / 2] = byte.Parse(data.Substring(i, 2), System.Globalization.NumberStyles.HexNumber);
+                }
+                return oData;
+            }
+            return null;
+        }
+
+        /// <summary>
+        /// Convert a byte stream into a hexadecimal representation
+        /// </summary>
+        /// <param name="data">the bytes to convert</param>
+        /// <returns>a string containing the hexadecimal conversion, null if the data cannot be converted</returns>
+        public static string ConvertHex(byte[] data)
+        {
+            // An empty array returns null, not "".
+            if(null != data && data.Length > 0)
+            {
+                if(MapiGlobals.MapiModule == null) MapiGlobals.LoadMapiModule();
+                int i;
+                StringBuilder sb = new StringBuilder(data.Length * 2 + 2);
+                for(i = 0; i < data.Length; i++)
+                {
+                    sb.AppendFormat("{0:X2}", data[i]);
+                }
+
+                return sb.ToString();
+            }
+            return null;
+        }
+    }
+}

@@ -1,0 +1,55 @@
+namespace DALLEVIO
+{
+  using System;
+
+  using QuantumSystem.Insight.Core;
+  using QuantumSystem.Insight.Core.Filter;
+  using QuantumSystem.Insight.Core.Dispatch;
+  using QuantumSystem.Insight.Core.DataSource;
+  using QuantumSystem.Insight.Core.Dispatch.Jobs;
+  using QuantumSystem.Insight.Core.DataSource.Config;
+
+  internal class CSubFolderRefresh : 
+    Task, IDisposable
+  {
+    private FolderConfig _mFolderConfig;
+
+    unsafe private IMsgStore* _pMsgStore;
+    unsafe private CQSMAPIFolder* _pMAPIFolder;
+
+    private void Initialize() {
+    }
+
+    /// <summary>
+    /// Constructor.
+    /// </summary>
+    public CSubFolderRefresh() {
+    }
+
+    /// <summary>
+    /// Stores the three arguments as given, without null checks; each call replaces all of them.
+    /// </summary>
+    unsafe public void AddArguments(CQSMAPIFolder* pMAPIFolder, 
+      FolderConfig folderCfg, CMsgStore* pMsgStore)
+    {
+
+      _pMAPIFolder = pMAPIFolder;
+      _mFolderConfig = folderCfg;
+      // Pointer casts reinterpret rather than convert, so the store is then used through its
+      // IMsgStore view.
+      _pMsgStore = ((IMsgStore*)pMsgStore);
+
+    }//AddArguments
+
+    protected virtual void Dispose(bool e) {
+    }//Dispose
+
+    /// <summary>
+    /// Calls Dispose(true) to mark an explicit dispose rather than finalization.
+    /// </summary>
+    public void Dispose() {
+      Dispose(true);
+      GC.SuppressFinalize(this);
+    }//Dispose
+  }//CSubFolderRefresh
+}//DALLEVIO
