@@ -5,9 +5,9 @@ using System.Runtime.InteropServices;
 namespace GARDANIX
 {
 	/// <summary>
-	/// Summary description for Interop.
+	/// Summary description for InteropManaged.
 	/// </summary>
-	internal class Interop
+	internal class InteropManaged
 	{
 		/// <summary>
 		/// MAPI property type codes; the multi-valued forms are the single-valued code OR 0x1000,
