@@ -71,6 +71,19 @@ namespace FreeBusyProvider
             }
         }
 
+        /// <summary>
+        /// The vendor keys file in the install folder that HKLM SOFTWARE\Brarorio\Insight,
+        /// value InstallPath, names; null without that value.
+        /// </summary>
+        private static string GetFileName()
+        {
+            using (RegistryKey rk = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Brarorio\Insight"))
+            {
+                string installPath = rk == null ? null : rk.GetValue("InstallPath") as string;
+                return String.IsNullOrEmpty(installPath) ? null : Path.Combine(installPath, "VendorKeys.dat");
+            }
+        }
+
         private static void LoadFile(KeyManager km, StreamReader sr)
         {
             XmlDocument doc = new XmlDocument();

@@ -30,6 +30,28 @@ namespace FreeBusyProvider
             }
         }
 
+        /// <summary>
+        /// The licence status. The licence client is made on the first call; it is asked again
+        /// when refresh is set or the next query time has passed, else the last status is given.
+        /// </summary>
+        public LicenseStatus GetStatus(bool refresh)
+        {
+            lock (this)
+            {
+                if (_client == null)
+                {
+                    _client = new LicenseClient();
+                    _client.HeartBeat += OnHeartBeat;
+                }
+                if (refresh || DateTime.Now >= _nextQuery)
+                {
+                    _status = _client.QueryStatus();
+                    _nextQuery = DateTime.Now.AddMinutes(5);
+                }
+                return _status;
+            }
+        }
+
         private void OnHeartBeat(object sender, HeartBeatEventArgs e)
         {
             _status = e.Status;
