@@ -275,6 +275,48 @@ namespace GARDANIX
 		}
 		
 		/// <summary>
+		/// Builds the MAPINAMEID of a numeric named property in one block of working memory, which
+		/// the caller frees with cassFreeBuffer. No flags are defined; callers pass 0.
+		/// </summary>
+		public static unsafe _MAPINAMEID* CreateMAPIName( Guid guid, uint namedID, uint ulFlags )
+		{
+			_MAPINAMEID* pNamedID	=	AllocMAPIName( guid, 0 );
+			pNamedID->ulKind		=	MAPI.MNID_ID;
+			pNamedID->lID			=	(int)namedID;
+			return pNamedID;
+		}
+
+		/// <summary>
+		/// Same as above, for a string-named property; the name is copied into the block.
+		/// </summary>
+		public static unsafe _MAPINAMEID* CreateMAPIName( Guid guid, string namedName, uint ulFlags )
+		{
+			_MAPINAMEID* pNamedID	=	AllocMAPIName( guid, ( namedName.Length + 1 ) * sizeof( char ) );
+			pNamedID->ulKind		=	MAPI.MNID_STRING;
+			pNamedID->lpwstrName	=	(char*)( pNamedID->lpguid + 1 );
+			for( int i = 0; i < namedName.Length; i++ )
+				pNamedID->lpwstrName[i]	=	namedName[i];
+			pNamedID->lpwstrName[namedName.Length]	=	'\0';
+			return pNamedID;
+		}
+
+		/// <summary>
+		/// One zeroed block: the MAPINAMEID, its GUID, then extra bytes.
+		/// </summary>
+		private static unsafe _MAPINAMEID* AllocMAPIName( Guid guid, int extra )
+		{
+			void* pBlock			=	null;
+			int hr					=	OMAPI.cassAllocMore( OMAPI.GetWorkingMemory(), (uint)( sizeof( _MAPINAMEID ) + sizeof( Guid ) + extra ), &pBlock, null );
+			if( hr < 0 )
+				throw new OutOfMemoryException();
+
+			_MAPINAMEID* pNamedID	=	(_MAPINAMEID*)pBlock;
+			pNamedID->lpguid		=	(Guid*)( pNamedID + 1 );
+			*pNamedID->lpguid		=	guid;
+			return pNamedID;
+		}
+
+		/// <summary>
 		/// Builds a numeric named-property ID and resolves it to a property tag. With bCreate set,
 		/// the store may create the mapping. The name buffer is always freed in finally, even if
 		/// resolution throws.

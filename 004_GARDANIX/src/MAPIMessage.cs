@@ -27,6 +27,40 @@ namespace GARDANIX
         private unsafe IMsgStore* _msgStore;
         int bNew;
 
+        /// <summary>
+        /// Wraps a message; the native block holds the IMessage* as its first field.
+        /// </summary>
+        public unsafe MAPIMessage(IMessage* message)
+        {
+            _instance = (aggregated_C1MapiMessage*)Module1.create(sizeof(aggregated_C1MapiMessage), message);
+            _mapiObject = message;
+        }
+
+        /// <summary>
+        /// The property of the given tag, null when the message has none. A tag of type
+        /// PT_UNSPECIFIED, as GetIDFromName gives, reads the property of that id whatever its type;
+        /// set gives the tag the type that Interop.GetMAPIType maps the value to.
+        /// </summary>
+        public unsafe object this[uint propTag]
+        {
+            get { return OMAPI.GetProp((IUnknown*)*(IMessage**)_instance, propTag); }
+            set { OMAPI.SetProp((IUnknown*)*(IMessage**)_instance, (propTag & 0xFFFF0000) | Interop.GetMAPIType(value?.GetType()), value); }
+        }
+
+        /// <summary>
+        /// Destroys and frees the native block; a repeated call is a no-op.
+        /// </summary>
+        private unsafe void DisposeNoCore()
+        {
+            if (null != _instance)
+            {
+                aggregated_C1MapiMessage* pThis = _instance;
+                Module1.c1_destroy(pThis);
+                Module1.delete(pThis);
+                _instance = null;
+            }
+        }
+
         private void DisposeCore()
         {
             DisposeNoCore();

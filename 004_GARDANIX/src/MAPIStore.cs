@@ -7,6 +7,15 @@ namespace GARDANIX
         private unsafe aggregated_C1MapiStore* _instance;
         private unsafe IMsgStore* _mapiObject;
 
+        /// <summary>
+        /// Wraps a message store; the native block holds the IMsgStore* as its first field.
+        /// </summary>
+        public unsafe MAPIStore(IMsgStore* msgStore)
+        {
+            _instance = (aggregated_C1MapiStore*)Module1.create(sizeof(aggregated_C1MapiStore), msgStore);
+            _mapiObject = msgStore;
+        }
+
         private unsafe void DisposeCore()
         {
             if (null != _instance)
