@@ -20,6 +20,14 @@ namespace GARDANIX
     }
 
     /// <summary>
+    /// The native block behind a MAPIFolder; its first field is the wrapped IMAPIFolder*.
+    /// </summary>
+    internal unsafe struct aggregated_C1MapiFolder
+    {
+        public IMAPIFolder* pFolder;
+    }
+
+    /// <summary>
     /// Makes, destroys and frees the native blocks of the wrappers.
     /// </summary>
     internal static unsafe class Module1

@@ -9,21 +9,14 @@ using System.Xml;
 using QuantumSystem.Insight.Core;
 using QuantumSystem.Insight.Core.DataSource;
 using QuantumSystem.Insight.Core.LocalStorage;
-using QuantumSystem.Insight.Core.Lookup;
 using QuantumSystem.Insight.Core.Managers;
 using QuantumSystem.Insight.Core.Objects;
-using QuantumSystem.Insight.Core.Orm;
 using QuantumSystem.Insight.Core.Restrictions;
 using Brarorio.LS.Messages;
-using QuantumSystem.Insight.Core.Runtime.InPlace;
-using QuantumSystem.Insight.Core.Runtime.PopUp;
-using QuantumSystem.Insight.Core.Security;
 using QuantumSystem.Insight.Core.Application;
-using QuantumSystem.Insight.Core.LogDataProtoBuf;
 using GARDANIX;
 using QuantumSystem.Insight.Core.OfflineManager;
 
-using Brarorio.LS.Common;
 
 namespace DALLEVIO
 {
@@ -39,6 +32,18 @@ namespace DALLEVIO
         {
             ExceptionManager.HandleException(
                 new QuantumException("UnhandledException", (Exception)e.ExceptionObject), false);
+        }
+
+        /// <summary>
+        /// Makes the empty registries and reports any unhandled exception of the AppDomain.
+        /// </summary>
+        private Adapter()
+        {
+            _dataSources = new Dictionary<object, DataSourceCollection>();
+            _notifiers = new Dictionary<string, INotifier>();
+            _offlineProviders = new Dictionary<string, IOfflineProvider>();
+
+            AppDomain.CurrentDomain.UnhandledException += UnhandledException;
         }
 
         /// <summary>
@@ -113,6 +118,62 @@ namespace DALLEVIO
                 }
 
                 return _instance;
+            }
+        }
+
+        public bool IsRegistered(object sourceKey)
+        {
+            lock (this)
+            {
+                return _dataSources.ContainsKey(sourceKey);
+            }
+        }
+
+        /// <summary>
+        /// Makes each item's instance from its type, puts a plain OpenConnector over the main data
+        /// source into the open slot when the collection has none, and makes and keeps by name the
+        /// offline provider's and the notifier's instances. False, reported, when an instance
+        /// can't be made.
+        /// </summary>
+        private bool GenerateDataSourceInstances(DataSourceCollection dsCollection, IKIApplication application, OfflineProvider offlineProvider, Notifier notifier)
+        {
+            try
+            {
+                foreach (DataSourceEnum kind in Enum.GetValues(typeof(DataSourceEnum)))
+                {
+                    DataSourceItem item = dsCollection[kind];
+                    if (item != null)
+                    {
+                        item.DataSourceInstance = (IDataSource)Activator.CreateInstance(Type.GetType(item.DataSourceType, true));
+                    }
+                }
+
+                if (dsCollection[DataSourceEnum.OpenConnector] == null)
+                {
+                    DataSourceItem open = new DataSourceItem(typeof(OpenConnector).AssemblyQualifiedName);
+                    open.DataSourceInstance = new OpenConnector(dsCollection[DataSourceEnum.DataSource].DataSourceInstance);
+                    dsCollection[DataSourceEnum.OpenConnector] = open;
+                }
+
+                lock (this)
+                {
+                    if (offlineProvider != null)
+                    {
+                        _offlineProviders[offlineProvider.Name] = (IOfflineProvider)Activator.CreateInstance(offlineProvider.Type);
+                    }
+
+                    if (notifier != null)
+                    {
+                        _notifiers[notifier.Name] = (INotifier)Activator.CreateInstance(notifier.Type);
+                    }
+                }
+
+                return true;
+            }
+            catch (Exception e)
+            {
+                ExceptionManager.HandleException(e, false);
+                return false;
             }
         }
 
@@ -306,6 +367,16 @@ namespace DALLEVIO
         public IDataRecord Open(object sourceKey, PrimaryKey key)
         {
             return Open(DataSourceEnum.OpenConnector, sourceKey, key);
+        }
+
+        public IDataRecord Open(DataSourceEnum kind, object sourceKey, PrimaryKey key)
+        {
+            if (!IsRegistered(sourceKey))
+            {
+                return null;
+            }
+
+            return _dataSources[sourceKey][kind].DataSourceInstance.Open(key);
         }
         #endregion
 

@@ -3,10 +3,7 @@ namespace DALLEVIO
   using System;
 
   using QuantumSystem.Insight.Core;
-  using QuantumSystem.Insight.Core.Filter;
-  using QuantumSystem.Insight.Core.Dispatch;
   using QuantumSystem.Insight.Core.DataSource;
-  using QuantumSystem.Insight.Core.Dispatch.Jobs;
   using QuantumSystem.Insight.Core.DataSource.Config;
 
   internal class CSubFolderRefresh : 
@@ -40,6 +37,34 @@ namespace DALLEVIO
       _pMsgStore = ((IMsgStore*)pMsgStore);
 
     }//AddArguments
+
+    /// <summary>
+    /// Creates under the folder the sub folders that the folder's configuration lists and that
+    /// are not there yet, until Stop is set.
+    /// </summary>
+    unsafe public override void ThreadStartProcedure()
+    {
+      IMAPIFolder* folder = (IMAPIFolder*)_pMAPIFolder;
+      System.Collections.Generic.List<string> names = new System.Collections.Generic.List<string>();
+      IMAPIFolder*[] subFolders = OMAPI.GetHierarchy(folder);
+      for (int i = 0; i < subFolders.Length; i++)
+      {
+        names.Add(OMAPI.GetProp((IUnknown*)subFolders[i], MAPI.PR_DISPLAY_NAME) as string);
+      }
+
+      foreach (string name in _mFolderConfig.SubFolders)
+      {
+        if (Stop)
+        {
+          break;
+        }
+        if (!names.Contains(name))
+        {
+          OMAPI.CreateFolder(folder, name);
+          names.Add(name);
+        }
+      }
+    }//ThreadStartProcedure
 
     protected virtual void Dispose(bool e) {
     }//Dispose

@@ -69,10 +69,10 @@ namespace DALLEVIO
 
             long time;
 
-            // A zero timeout maps to Int64.MinValue, which is always below the current ticks.
+            // A zero timeout maps to Int64.MaxValue, which is always above the current ticks.
             if (timeoutMilliseconds == 0)
             {
-                time = Int64.MinValue;
+                time = Int64.MaxValue;
             }
             else
             {
@@ -83,14 +83,15 @@ namespace DALLEVIO
                 time = t.Ticks;
             }
 
-            if (time < DateTime.Now.Ticks)
+            if (time > DateTime.Now.Ticks)
             {
-                // Polls every 100 ms while any listed task still reports Running.
+                // Polls every 100 ms while any listed task still reports Running, until the time
+                // has passed.
                 while (PendingTasks)
                 {
                     Thread.Sleep(100);
 
-                    if (time >= DateTime.Now.Ticks)
+                    if (time < DateTime.Now.Ticks)
                         break;
                 }
             }

@@ -2,9 +2,7 @@ using System;
 using System.Security.Cryptography;
 using System.Collections.Generic;
 
-using Brarorio.LS.Interfaces;
 using Brarorio.LS.Messages;
-using Brarorio.LS.Security;
 using Brarorio.LS.Client;
 
 
@@ -173,6 +171,19 @@ namespace DALLEVIO
               if (cs != null) cs.Close();
               if (fs != null) fs.Close();
             }
+          }
+        }
+
+        /// <summary>
+        /// El archivo de vendor keys en la carpeta que HKLM SOFTWARE\Brarorio\Insight,
+        /// valor InstallPath, indica; null sin ese valor.
+        /// </summary>
+        private static string GetFileName()
+        {
+          using (Microsoft.Win32.RegistryKey rk = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Brarorio\Insight"))
+          {
+            string installPath = rk == null ? null : rk.GetValue("InstallPath") as string;
+            return string.IsNullOrEmpty(installPath) ? null : System.IO.Path.Combine(installPath, "VendorKeys.dat");
           }
         }
 

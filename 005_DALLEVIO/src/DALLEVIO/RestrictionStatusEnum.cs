@@ -1,4 +1,3 @@
-using Brarorio.LS.Interfaces;
 using Brarorio.LS.Messages;
 
 namespace DALLEVIO

@@ -1,5 +1,3 @@
-using Brarorio.LS.Interfaces;
-
 namespace DALLEVIO
 {
     /// <summary>
