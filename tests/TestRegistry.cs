@@ -27,16 +27,13 @@ namespace Tests
             return folder;
         }
 
-        /// <summary>Makes a new install folder and names it as InstallPath; null clears the value.</summary>
-        internal static string SetInstallPath(bool withFolder = true)
+        /// <summary>Makes a new install folder and names it as InstallPath.</summary>
+        internal static string SetInstallPath()
         {
-            string folder = withFolder ? NewFolder() : null;
+            string folder = NewFolder();
             using (RegistryKey key = Registry.LocalMachine.CreateSubKey(InsightKey))
             {
-                if (folder == null)
-                    key.DeleteValue("InstallPath", false);
-                else
-                    key.SetValue("InstallPath", folder);
+                key.SetValue("InstallPath", folder);
             }
             return folder;
         }
