@@ -16,6 +16,7 @@ namespace KigooConfig
         private const string OUTLOOK_PROCESS_NAME = "OUTLOOK";
         private const string OUTLOOK03_PATH = @"SOFTWARE\Microsoft\Office\11.0\Outlook\InstallRoot\";
         private const string OUTLOOK07_PATH = @"SOFTWARE\Microsoft\Office\12.0\Outlook\InstallRoot\";
+        private const int OUTLOOK_EXIT_TIMEOUT = 30000;
         
         /// <summary>
         /// The main entry point for the application.
@@ -70,11 +71,12 @@ namespace KigooConfig
                         bool isClosed = true;
                         foreach (Process p in processes)
                         {
-                            // The && short-circuits: once one window refuses to close, later
-                            // processes get no close request, yet WaitForExit still blocks on each
-                            // of them.
-                            isClosed = isClosed && p.CloseMainWindow();
-                            p.WaitForExit();
+                            // Every process gets the close request; the wait for one that accepted it
+                            // ends after OUTLOOK_EXIT_TIMEOUT at the latest.
+                            if (p.CloseMainWindow())
+                                p.WaitForExit(OUTLOOK_EXIT_TIMEOUT);
+                            else
+                                isClosed = false;
                         }
 
                         // Restart Outlook
@@ -109,7 +111,8 @@ namespace KigooConfig
                 rootKey = Registry.LocalMachine.OpenSubKey(OUTLOOK07_PATH);
             
             if (rootKey != null)
-                return (string)rootKey.GetValue("Path");
+                using (rootKey)
+                    return (string)rootKey.GetValue("Path");
             else
                 return null;
         }
