@@ -42,11 +42,19 @@ namespace Tests
         }
 
         [Fact]
-        public void ConvertHexGivesNullForNoDataAndThrowsOnAnOddLength()
+        public void ConvertHexGivesNullForNoDataAndForAnOddLength()
         {
             Assert.Null(MAPITools.ConvertHex((string)null));
             Assert.Null(MAPITools.ConvertHex(new byte[0]));
-            Assert.Throws<ArgumentOutOfRangeException>(() => MAPITools.ConvertHex("0AF"));
+            Assert.Null(MAPITools.ConvertHex("0AF"));
+        }
+
+        [Fact]
+        public unsafe void ConvertToManagedOfAnEmptyBinaryIsAnEmptyArray()
+        {
+            _SBinary bin = new _SBinary();
+            Assert.Empty(Interop.ConvertToManaged(&bin));
+            Assert.Empty(InteropManaged.ConvertToManaged(&bin));
         }
 
         [Fact]

@@ -260,7 +260,8 @@ namespace GARDANIX
 
 			IntPtr nativeBytes = new IntPtr( pBin->lpb );
 
-			Marshal.Copy( nativeBytes, bytes, 0, (int)pBin->cb );
+			if( pBin->cb > 0 )
+				Marshal.Copy( nativeBytes, bytes, 0, (int)pBin->cb );
 
 			return bytes;
 		}

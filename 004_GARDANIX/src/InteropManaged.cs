@@ -279,7 +279,8 @@ namespace GARDANIX
 			if(null == pBin) return null;
 			byte[] Value = new byte[pBin->cb];
 			IntPtr pTemp = new IntPtr(pBin->lpb);
-			Marshal.Copy(pTemp, Value, 0, pBin->cb);
+			if(pBin->cb > 0)
+				Marshal.Copy(pTemp, Value, 0, pBin->cb);
 			return Value;
 		}
 		

@@ -17,9 +17,8 @@ namespace GARDANIX
         /// <returns>a byte array reprenseting a byte stream. Null if data cannot be converted.</returns>
         public static byte[] ConvertHex(string data)
         {
-            // Parses two characters per byte; with an odd length the last Substring overruns and
-            // throws. Non-hex characters make byte.Parse throw; neither case returns null.
-            if(null != data && data.Length > 0)
+            // Parses two characters per byte; an odd length or a non-hex character returns null.
+            if(null != data && data.Length > 0 && data.Length % 2 == 0)
             {
                 // Loads the MAPI module on first use, even though the conversion itself makes no
                 // MAPI call.
@@ -29,7 +28,8 @@ namespace GARDANIX
                 byte[] oData = new byte[data.Length/2];
                 for(i = 0; i < data.Length; i += 2)
                 {
-                    oData[i / 2] = byte.Parse(data.Substring(i, 2), System.Globalization.NumberStyles.HexNumber);
+                    if(!byte.TryParse(data.Substring(i, 2), System.Globalization.NumberStyles.HexNumber, null, out oData[i / 2]))
+                        return null;
                 }
                 return oData;
             }
