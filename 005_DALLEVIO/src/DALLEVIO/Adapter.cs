@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Data;
 using System.IO;
@@ -22,7 +23,7 @@ namespace DALLEVIO
 {
     internal partial class Adapter
     {
-        private Dictionary<object, DataSourceCollection> _dataSources;
+        private ConcurrentDictionary<object, DataSourceCollection> _dataSources;
         private Dictionary<string, INotifier> _notifiers;
         private Dictionary<string, IOfflineProvider> _offlineProviders;
         private uint _lastConnection;
@@ -39,7 +40,7 @@ namespace DALLEVIO
         /// </summary>
         private Adapter()
         {
-            _dataSources = new Dictionary<object, DataSourceCollection>();
+            _dataSources = new ConcurrentDictionary<object, DataSourceCollection>();
             _notifiers = new Dictionary<string, INotifier>();
             _offlineProviders = new Dictionary<string, IOfflineProvider>();
 
@@ -217,7 +218,8 @@ namespace DALLEVIO
 
             lock (this)
             {
-                _dataSources.Remove(sourceKey);
+                DataSourceCollection removed;
+                _dataSources.TryRemove(sourceKey, out removed);
             }
 
             return true;
