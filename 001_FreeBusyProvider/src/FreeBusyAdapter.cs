@@ -95,8 +95,12 @@ namespace FreeBusyProvider
             // search for the file of the type.
             FileInfo[] files = (new DirectoryInfo(_configPath)).GetFiles("*.dll");
 
-            // strip the assembly name from the type name
-            typeName = typeName.Substring(0, typeName.IndexOf(","));
+            // strip the assembly name from the type name, where it has one
+            int comma = typeName.IndexOf(",");
+            if (comma >= 0)
+            {
+                typeName = typeName.Substring(0, comma);
+            }
             foreach (FileInfo file in files)
             {
                 // check in file
@@ -169,13 +173,15 @@ namespace FreeBusyProvider
 
         public bool Init()
         {
-            RegistryKey key = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Brarorio\Insight");
-            if (key == null)
+            using (RegistryKey key = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Brarorio\Insight"))
             {
-                return false;
+                if (key == null)
+                {
+                    return false;
+                }
+                _configPath = key.GetValue("InstallPath").ToString();
+                return true;
             }
-            _configPath = key.GetValue("InstallPath").ToString();
-            return true;
         }
 
         public IFreeBusyBlocks GetFreeBusyByName(string addressType, string emailAddress)
