@@ -186,8 +186,6 @@ namespace FreeBusyProvider
 
         public IFreeBusyBlocks GetFreeBusyByName(string addressType, string emailAddress)
         {
-            Exception exception = null;
-
             IFreeBusyBlocks result = null;
 
             if (!_dataSources.ContainsKey(addressType))
@@ -203,8 +201,7 @@ namespace FreeBusyProvider
             }
             catch (System.Exception e)
             {
-                exception = e;
-                ExceptionManager.HandleException(exception, false);
+                ExceptionManager.HandleException(e, false);
                 return null;
             }
 

@@ -50,10 +50,10 @@ namespace KigooConfig
             form.DisableRememberMeOption();
             if (form.ShowDialog() == DialogResult.OK)
             {
-                Credentials Credentials = new Credentials();
-                Credentials.User = form.User;
-                Credentials.Password = form.Password;
-                ConfigurationStorage.StoreConfiguration(Credentials);
+                Credentials credentials = new Credentials();
+                credentials.User = form.User;
+                credentials.Password = form.Password;
+                ConfigurationStorage.StoreConfiguration(credentials);
 
                 // Offer to restart Outlook if it's running
                 Process[] processes = Process.GetProcessesByName(OUTLOOK_PROCESS_NAME);
@@ -84,7 +84,7 @@ namespace KigooConfig
                         {
                             // Restart happens only when every Outlook window accepted the close
                             // request; the returned folder is joined with OUTLOOK.EXE.
-                            string path = getOLFileName();
+                            string path = getOutlookPath();
                             if (!string.IsNullOrEmpty(path))
                                 Process.Start(Path.Combine(path, "OUTLOOK.EXE"));
                         }
@@ -102,7 +102,7 @@ namespace KigooConfig
         }
 
         // Finds and returns Outlook's installation path
-        private static string getOLFileName()
+        private static string getOutlookPath()
         {
             // The Outlook 2003 key is tried before the 2007 one, so with both installed the 2003
             // path wins.
