@@ -11,7 +11,7 @@ namespace GARDANIX
 		/// </summary>
 		public unsafe static uint GetMAPIType( Type mType )
 		{
-			uint mapiType = 0x0A;
+			uint mapiType = MAPI.PT_ERROR;
 
 			switch( Type.GetTypeCode( mType ) )
 			{

@@ -228,28 +228,18 @@ namespace GARDANIX
 		{
 			if(null != bin)
 			{
-				uint cb;
-				uint b;
-				byte* db;
-				StringBuilder sb;
-
-				cb = (uint)bin->cb;
+				uint cb = (uint)bin->cb;
 				if(cb != 0)
 				{
-					b = cb;
-					db = bin->lpb;
-					sb = new StringBuilder((int)cb * 2);
+					byte* db = bin->lpb;
+					StringBuilder sb = new StringBuilder((int)cb * 2);
 
-					if(b > 0)
+					do
 					{
-						do
-						{
-							sb.AppendFormat("{0:X2}", *db);
-							db = db + 1;
-							b = b - 1;
-						}
-						while(b > 0);
+						sb.AppendFormat("{0:X2}", *db);
+						db++;
 					}
+					while(--cb > 0);
 					return sb.ToString();
 				}
 			}
@@ -277,20 +267,17 @@ namespace GARDANIX
 		static public unsafe byte[] ConvertToManaged(_SBinary* pBin)
 		{
 			if(null == pBin) return null;
-			byte[] Value = new byte[pBin->cb];
-			IntPtr pTemp = new IntPtr(pBin->lpb);
+			byte[] value = new byte[pBin->cb];
 			if(pBin->cb > 0)
-				Marshal.Copy(pTemp, Value, 0, pBin->cb);
-			return Value;
+				Marshal.Copy(new IntPtr(pBin->lpb), value, 0, pBin->cb);
+			return value;
 		}
 		
 
 		static public unsafe Guid ConvertToManaged(_GUID* pGuid)
 		{
 			if(pGuid == null) return Guid.Empty;
-			IntPtr temp;
-			temp = new IntPtr(pGuid);
-			return (Guid) Marshal.PtrToStructure(temp, typeof(Guid));
+			return (Guid) Marshal.PtrToStructure(new IntPtr(pGuid), typeof(Guid));
 		}
 
 		/// <summary>
@@ -302,8 +289,7 @@ namespace GARDANIX
 		{
 		    int				hr		= 0;
 		    
-		    uint			cbValue	= 0;
-		    cbValue = (uint)mValue.Length;
+		    uint			cbValue	= (uint)mValue.Length;
 
 		    if(0 == cbValue)
 		    {

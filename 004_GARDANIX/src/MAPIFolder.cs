@@ -15,7 +15,7 @@ namespace GARDANIX
         /// </summary>
         public unsafe MAPIFolder(IMAPIFolder* folder)
         {
-            _instance = (aggregated_C1MapiFolder*)Module1.create(sizeof(aggregated_C1MapiFolder), folder);
+            _instance = (aggregated_C1MapiFolder*)NativeBlock.Create(sizeof(aggregated_C1MapiFolder), folder);
             _mapiObject = folder;
         }
 
@@ -32,8 +32,8 @@ namespace GARDANIX
             if (null != _instance)
             {
                 aggregated_C1MapiFolder* pThis = _instance;
-                Module1.c1_destroy(pThis);
-                Module1.delete(pThis);
+                NativeBlock.Destroy(pThis);
+                NativeBlock.Delete(pThis);
                 _instance = null;
             }
         }

@@ -32,7 +32,7 @@ namespace GARDANIX
         /// </summary>
         public unsafe MAPIMessage(IMessage* message)
         {
-            _instance = (aggregated_C1MapiMessage*)Module1.create(sizeof(aggregated_C1MapiMessage), message);
+            _instance = (aggregated_C1MapiMessage*)NativeBlock.Create(sizeof(aggregated_C1MapiMessage), message);
             _mapiObject = message;
         }
 
@@ -55,8 +55,8 @@ namespace GARDANIX
             if (null != _instance)
             {
                 aggregated_C1MapiMessage* pThis = _instance;
-                Module1.c1_destroy(pThis);
-                Module1.delete(pThis);
+                NativeBlock.Destroy(pThis);
+                NativeBlock.Delete(pThis);
                 _instance = null;
             }
         }

@@ -12,7 +12,7 @@ namespace GARDANIX
         /// </summary>
         public unsafe MAPIStore(IMsgStore* msgStore)
         {
-            _instance = (aggregated_C1MapiStore*)Module1.create(sizeof(aggregated_C1MapiStore), msgStore);
+            _instance = (aggregated_C1MapiStore*)NativeBlock.Create(sizeof(aggregated_C1MapiStore), msgStore);
             _mapiObject = msgStore;
         }
 
@@ -20,11 +20,11 @@ namespace GARDANIX
         {
             if (null != _instance)
             {
-                // c1_destroy must run before delete frees the block; nulling _instance makes a
+                // Destroy must run before Delete frees the block; nulling _instance makes a
                 // repeated call a no-op.
                 aggregated_C1MapiStore* pThis = _instance;
-                Module1.c1_destroy(pThis);
-                Module1.delete(pThis);
+                NativeBlock.Destroy(pThis);
+                NativeBlock.Delete(pThis);
                 _instance = null;
             }
         }
@@ -37,8 +37,8 @@ namespace GARDANIX
             if (null != _instance)
             {
                 aggregated_C1MapiStore* pThis = _instance;
-                Module1.c1_destroy(pThis);
-                Module1.delete(pThis);
+                NativeBlock.Destroy(pThis);
+                NativeBlock.Delete(pThis);
                 _instance = null;
             }
         }

@@ -23,10 +23,9 @@ namespace GARDANIX
                 // Loads the MAPI module on first use, even though the conversion itself makes no
                 // MAPI call.
                 if(MapiGlobals.MapiModule == null) MapiGlobals.LoadMapiModule();
-                int i = 0;
                 // For example, "0AFF" has length 4, giving 2 bytes {0x0A, 0xFF}.
                 byte[] oData = new byte[data.Length/2];
-                for(i = 0; i < data.Length; i += 2)
+                for(int i = 0; i < data.Length; i += 2)
                 {
                     if(!byte.TryParse(data.Substring(i, 2), System.Globalization.NumberStyles.HexNumber, null, out oData[i / 2]))
                         return null;
@@ -47,9 +46,8 @@ namespace GARDANIX
             if(null != data && data.Length > 0)
             {
                 if(MapiGlobals.MapiModule == null) MapiGlobals.LoadMapiModule();
-                int i;
                 StringBuilder sb = new StringBuilder(data.Length * 2 + 2);
-                for(i = 0; i < data.Length; i++)
+                for(int i = 0; i < data.Length; i++)
                 {
                     sb.AppendFormat("{0:X2}", data[i]);
                 }

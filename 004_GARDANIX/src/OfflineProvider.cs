@@ -4,7 +4,7 @@ using System.Xml;
 namespace GARDANIX
 {
 	/// <summary>
-	/// Summary description for OfflineProviderManaged.
+	/// Summary description for OfflineProvider.
 	/// </summary>
 	[Serializable()]
 	public class OfflineProvider

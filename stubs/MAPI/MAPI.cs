@@ -46,6 +46,7 @@ public static class MAPI
     public const uint PT_R4 = 0x0004;
     public const uint PT_R8 = 0x0005;
     public const uint PT_CURRENCY = 0x0006;
+    public const uint PT_ERROR = 0x000A;
     public const uint PT_BOOLEAN = 0x000B;
     public const uint PT_I8 = 0x0014;
     public const uint PT_UNICODE = 0x001F;

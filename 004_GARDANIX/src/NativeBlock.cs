@@ -30,12 +30,12 @@ namespace GARDANIX
     /// <summary>
     /// Makes, destroys and frees the native blocks of the wrappers.
     /// </summary>
-    internal static unsafe class Module1
+    internal static unsafe class NativeBlock
     {
         /// <summary>
         /// Allocates a block whose first field is the wrapped object.
         /// </summary>
-        public static void* create(int size, void* wrapped)
+        public static void* Create(int size, void* wrapped)
         {
             void* block = (void*)Marshal.AllocHGlobal(size);
             *(void**)block = wrapped;
@@ -45,15 +45,15 @@ namespace GARDANIX
         /// <summary>
         /// Lets go of the wrapped object: the block's first field is cleared.
         /// </summary>
-        public static void c1_destroy(void* block)
+        public static void Destroy(void* block)
         {
             *(void**)block = null;
         }
 
         /// <summary>
-        /// Frees a block that create made.
+        /// Frees a block that Create made.
         /// </summary>
-        public static void delete(void* block)
+        public static void Delete(void* block)
         {
             Marshal.FreeHGlobal((IntPtr)block);
         }
