@@ -59,7 +59,7 @@ internal class DumpRefresh : DALLEVIO.Task, IDisposable
     {
     }
 
-    protected virtual void Dispose(bool e)
+    protected virtual void Dispose(bool disposing)
     {
     }
 

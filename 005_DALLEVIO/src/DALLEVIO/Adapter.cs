@@ -63,11 +63,11 @@ namespace DALLEVIO
 
             // Both hashes use UTF-16 bytes; hashing the same text as UTF-8 would give a different
             // owner value.
-            byte[] __dataSource = sHashProvider.ComputeHash(Encoding.Unicode.GetBytes(dataSourceConfig.OuterXml));
-            byte[] __assemblyName = sHashProvider.ComputeHash(Encoding.Unicode.GetBytes(assemblyName));
-            byte[] bHash = new byte[__dataSource.Length + __assemblyName.Length];
-            __dataSource.CopyTo(bHash, 0);
-            __assemblyName.CopyTo(bHash, __dataSource.Length);
+            byte[] dataSourceHash = sHashProvider.ComputeHash(Encoding.Unicode.GetBytes(dataSourceConfig.OuterXml));
+            byte[] assemblyNameHash = sHashProvider.ComputeHash(Encoding.Unicode.GetBytes(assemblyName));
+            byte[] bHash = new byte[dataSourceHash.Length + assemblyNameHash.Length];
+            dataSourceHash.CopyTo(bHash, 0);
+            assemblyNameHash.CopyTo(bHash, dataSourceHash.Length);
 
             return bHash;
         }

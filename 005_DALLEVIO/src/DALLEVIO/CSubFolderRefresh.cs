@@ -34,7 +34,7 @@ namespace DALLEVIO
       _mFolderConfig = folderCfg;
       // Pointer casts reinterpret rather than convert, so the store is then used through its
       // IMsgStore view.
-      _pMsgStore = ((IMsgStore*)pMsgStore);
+      _pMsgStore = (IMsgStore*)pMsgStore;
 
     }//AddArguments
 
@@ -66,7 +66,7 @@ namespace DALLEVIO
       }
     }//ThreadStartProcedure
 
-    protected virtual void Dispose(bool e) {
+    protected virtual void Dispose(bool disposing) {
     }//Dispose
 
     /// <summary>

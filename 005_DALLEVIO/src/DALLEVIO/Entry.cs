@@ -16,17 +16,17 @@ namespace DALLEVIO
             _tasks = new List<Task>();
         }
 
-        public void Add(Task e)
+        public void Add(Task task)
         {
-            Debug.Assert(e != null);
+            Debug.Assert(task != null);
 
             Monitor.Enter(_sync);
 
             try
             {
                 // Duplicates are ignored, so a task is stopped once per StopAllTasks call.
-                if (!_tasks.Contains(e))
-                    _tasks.Add(e);
+                if (!_tasks.Contains(task))
+                    _tasks.Add(task);
             }
             finally
             {
@@ -34,16 +34,16 @@ namespace DALLEVIO
             }
         }
 
-        public void Remove(Task e)
+        public void Remove(Task task)
         {
-            Debug.Assert(e != null);
+            Debug.Assert(task != null);
 
             Monitor.Enter(_sync);
 
             try
             {
-                if (_tasks.Contains(e))
-                    _tasks.Remove(e);
+                if (_tasks.Contains(task))
+                    _tasks.Remove(task);
             }
             finally
             {
@@ -59,8 +59,8 @@ namespace DALLEVIO
             {
                 // Stop requests are only issued here; waiting happens after the lock is released
                 // so tasks can remove themselves meanwhile.
-                foreach (Task e in _tasks)
-                    e.BeginStop();
+                foreach (Task task in _tasks)
+                    task.BeginStop();
             }
             finally
             {
@@ -76,11 +76,7 @@ namespace DALLEVIO
             }
             else
             {
-                DateTime t = DateTime.Now;
-
-                t = t.AddMilliseconds(timeoutMilliseconds);
-
-                time = t.Ticks;
+                time = DateTime.Now.AddMilliseconds(timeoutMilliseconds).Ticks;
             }
 
             if (time > DateTime.Now.Ticks)

@@ -10,7 +10,7 @@ namespace DALLEVIO
 	{
 		//Key:PropID
 		//Value:Name
-		private Dictionary<uint, string> _mFieldByTag;
+		private Dictionary<uint, string> _mFieldById;
 
 		//Key:PropID
 		//Value:Type
@@ -24,7 +24,7 @@ namespace DALLEVIO
 		public FieldRuntimeMapping()
 		{
 			_mTags				=	new List<uint>();
-			_mFieldByTag		=	new Dictionary<uint, string>();
+			_mFieldById			=	new Dictionary<uint, string>();
 			_mTypeById			=	new Dictionary<uint, uint>();
 		}
 
@@ -40,7 +40,7 @@ namespace DALLEVIO
 
 			// Dictionary.Add throws on a duplicate ID, even if the type differs, and in that case
 			// _mTags is left unchanged.
-			_mFieldByTag.Add( id, fieldName );
+			_mFieldById.Add( id, fieldName );
 			_mTypeById.Add( id, tag&0xffff );
 			
 			if( _mTags.Contains( tag ) == false )
@@ -55,7 +55,7 @@ namespace DALLEVIO
 		public bool Contains( uint tag )
 		{
 			// Only the ID is compared, so a tag with any type matches.
-			return _mFieldByTag.ContainsKey( tag >> 16 );
+			return _mFieldById.ContainsKey( tag >> 16 );
 		}
 
 		/// <summary>
@@ -64,7 +64,7 @@ namespace DALLEVIO
 		public void Clear()
 		{
 			_mTags.Clear();
-			_mFieldByTag.Clear();
+			_mFieldById.Clear();
 			_mTypeById.Clear();
 		}
 
@@ -75,7 +75,7 @@ namespace DALLEVIO
 		{
 			get
 			{
-				return _mFieldByTag.Count;
+				return _mFieldById.Count;
 			}
 		}
 
@@ -88,7 +88,7 @@ namespace DALLEVIO
 			{
 				// This is a linear scan with culture-sensitive, case-insensitive name matching.
 				// The first match wins.
-				foreach( var fieldInfo in _mFieldByTag )
+				foreach( var fieldInfo in _mFieldById )
 				{
 					if( string.Equals( fieldInfo.Value, field, System.StringComparison.CurrentCultureIgnoreCase ) )
 					{
@@ -112,7 +112,7 @@ namespace DALLEVIO
 			{
 				// Throws KeyNotFoundException when the ID is unknown, unlike the string indexer,
 				// which returns 0.
-				return _mFieldByTag[tag >> 16];
+				return _mFieldById[tag >> 16];
 			}
 		}
 
